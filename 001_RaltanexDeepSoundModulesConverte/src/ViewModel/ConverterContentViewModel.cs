@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Diagnostics;
 using Raltanex.DeepSound.Common.Helpers;
-using Raltanex.DeepSound.Common.Parameters;
 using Raltanex.DeepSound.Common.Modules;
 using Raltanex.DeepSound.Common.Types;
 using Raltanex.DeepSound.Modules.Converter.Properties;

@@ -9,7 +9,7 @@ namespace Raltanex.DeepSound.Common.Modules
     public class ModuleManager
     {
         public static List<DeepSoundModule> Modules { get; private set; }
-        public static object MainWindow { get; set; }
+        public static Window MainWindow { get; set; }
         public static string Donator { get; set; }
 
         /// <summary>

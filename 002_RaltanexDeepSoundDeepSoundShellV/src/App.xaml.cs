@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Raltanex.DeepSound.DeepSoundShell
+{
+    public partial class App : Application
+    {
+    }
+}
