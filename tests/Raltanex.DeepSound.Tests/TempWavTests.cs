@@ -7,10 +7,15 @@ using Xunit;
 
 namespace Raltanex.DeepSound.Tests
 {
-    public class TempWavTests
+    public class TempWavTests : IDisposable
     {
         private readonly string folder = AudioFiles.NewFolder();
         private readonly byte[] samples = AudioFiles.Samples(4410);
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
 
         [Fact]
         public void FlacBecomesTempWavAndTempWavBecomesFlacThroughFlacExe()
