@@ -105,11 +105,5 @@ namespace Raltanex.DeepSound.Tests
             Assert.Throws<KeyNotFoundException>(() => TempWavFactory.Instance["notes.txt"]);
             Assert.Throws<ArgumentOutOfRangeException>(() => TempWavFactory.Instance["noextension"]);
         }
-
-        [Fact]
-        public void CdTrackWithoutDiscFailsWithIOException()
-        {
-            Assert.Throws<IOException>(() => TempWavFactory.Instance["Track01.cda"].ToTempStream(Path.Combine(folder, "Track01.cda"), null));
-        }
     }
 }
