@@ -278,7 +278,6 @@ namespace Raltanex.DeepSound.DeepSoundShell.View
                 var mousePosition = e.GetPosition(SizeableBorder);
 
                 // Corners are tested before edges so a press in a corner band resizes both sides.
-                // The bottom-right corner has no branch and falls through to the right edge.
                 if (mousePosition.X < resizeRect && mousePosition.Y < resizeRect)
                 {
                     this.Cursor = Cursors.SizeNWSE;
@@ -294,6 +293,11 @@ namespace Raltanex.DeepSound.DeepSoundShell.View
                 {
                     this.Cursor = Cursors.SizeNESW;
                     ResizeWindow(ResizeDirection.BottomLeft);
+                }
+                else if (mousePosition.X > SizeableBorder.ActualWidth - resizeRect && mousePosition.Y > SizeableBorder.ActualHeight - resizeRect)
+                {
+                    this.Cursor = Cursors.SizeNWSE;
+                    ResizeWindow(ResizeDirection.BottomRight);
                 }
                 else if (mousePosition.X < resizeRect)
                 {

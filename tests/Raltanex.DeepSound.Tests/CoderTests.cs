@@ -137,6 +137,20 @@ namespace Raltanex.DeepSound.Tests
         }
 
         [Fact]
+        public void EncodeProgressEndsNearTheMaximumForLargeSecrets()
+        {
+            AudioFiles.Wav(carrier, AudioFiles.Samples(320000));
+            string large = Path.Combine(folder, "large.bin");
+            File.WriteAllBytes(large, new byte[150 * 1024]);
+            Coder coder = NewCoder(Path.Combine(folder, "result.wav"), large);
+            EncoderViewModel viewModel = new EncoderViewModel(coder);
+
+            coder.EncodeFilesToWav();
+
+            Assert.InRange(viewModel.CurrentProgress, 99.0, 101.0);
+        }
+
+        [Fact]
         public void FlacResultStillGivesTheFilesBack()
         {
             string tempResult = Path.Combine(folder, "result.tmp");

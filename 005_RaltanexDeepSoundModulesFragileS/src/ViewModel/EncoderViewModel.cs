@@ -19,7 +19,7 @@ namespace Raltanex.DeepSound.Modules.FragileStg.ViewModel
     public class EncoderViewModel : ViewModelBase
     {
         private Coder coder = null;
-        private int increment = 0;
+        private double increment = 0;
         private const int CN_PROGRESS_MAX = 100;
         private double _currentProgress;
 
@@ -150,14 +150,14 @@ namespace Raltanex.DeepSound.Modules.FragileStg.ViewModel
             {
                 // Estimated number of encoded elements: hidden data size divided by the bytes each
                 // element carries. Each element event adds an equal share of 100, e.g. 1000
-                // elements give an increment of 0 after rounding, 40 give 3 (final total 120).
+                // elements give an increment of 0.1.
                 int size = (int)(coder.BaseFile.InnerFilesSize / (coder.BuffSize / (int)coder.EncodeQualityMode));
 
                 // Data smaller than one element reports a single step of the full 100.
                 if(size == 0)
                     increment = CN_PROGRESS_MAX;
                 else
-                    increment = (int)Math.Round(((double)CN_PROGRESS_MAX / size));
+                    increment = (double)CN_PROGRESS_MAX / size;
             }
             catch 
             {
@@ -237,8 +237,9 @@ namespace Raltanex.DeepSound.Modules.FragileStg.ViewModel
                 catch (Exception ex)
                 {
                     // Rethrows on the UI thread so the failure reaches the application's
-                    // dispatcher-level handling rather than being lost in the task.
-                    Application.Current.Dispatcher.Invoke(() => { throw ex; });
+                    // dispatcher-level handling rather than being lost in the task. The Delegate
+                    // overload is used because Invoke(Action) hands the exception back to this task.
+                    Application.Current.Dispatcher.Invoke(new Action(() => { throw ex; }), new object[0]);
                 }
                 finally
                 {
@@ -257,7 +258,8 @@ namespace Raltanex.DeepSound.Modules.FragileStg.ViewModel
 
         public void coder_OnEncodedElement(object sender, EventArgs e)
         {
-            // Raised once per encoded element. Rounding can leave the total below or above 100.
+            // Raised once per encoded element. The element count is estimated, so the total can end
+            // a little away from 100.
             CurrentProgress += increment;
         }
     }
