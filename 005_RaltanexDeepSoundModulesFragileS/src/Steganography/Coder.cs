@@ -96,8 +96,7 @@ namespace Raltanex.DeepSound.Steganography.Fragile
             {
                 if (reader.Format.BitsPerSample != 16)
                     return null;
-                byte[] header = ReadHeader(reader);
-                return header != null && Encoding.ASCII.GetString(header, 0, 4) == TAG ? TAG : null;
+                return IsTagged(ReadHeader(reader)) ? TAG : null;
             }
         }
 
@@ -112,7 +111,7 @@ namespace Raltanex.DeepSound.Steganography.Fragile
             using (WaveReader reader = OpenCarrier(wavFileName))
             {
                 byte[] header = ReadHeader(reader);
-                if (header == null || Encoding.ASCII.GetString(header, 0, 4) != TAG)
+                if (!IsTagged(header))
                     throw new NoticeException("The file holds no hidden files.");
                 int bits = 16 / header[4];
                 encrypted = header[5] == 1;
@@ -217,6 +216,11 @@ namespace Raltanex.DeepSound.Steganography.Fragile
             for (int i = 0; i < samples.Length; i += 2)
                 header.Write(samples[i] & 1, 1);
             return header.Data;
+        }
+
+        private static bool IsTagged(byte[] header)
+        {
+            return header != null && Encoding.ASCII.GetString(header, 0, 4) == TAG;
         }
 
         private static int ReadBlock(Stream stream, byte[] buffer)
