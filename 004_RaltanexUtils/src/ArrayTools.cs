@@ -255,6 +255,8 @@ namespace Raltanex.Utils
         public static List<int> NthIndexOf(string s, string match)
         {
             List<int> result = new List<int>();
+            if (match.Length == 0)
+                return result;
 
             int i = 0;
             do

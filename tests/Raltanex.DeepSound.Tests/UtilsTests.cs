@@ -41,6 +41,16 @@ namespace Raltanex.DeepSound.Tests
             Assert.Null(reliableTicket.VerifyTicket(ticket, cer));
             ticket.Root.Add(new XElement("Signature"));
             Assert.Throws<Exception>(() => reliableTicket.VerifyTicket(ticket, cer));
+
+            // Attributes and CDATA sections are signed too.
+            ticket = XDocument.Parse("<Ticket><ReliableData><User Level=\"1\"><![CDATA[Ann]]></User></ReliableData><Signature /></Ticket>");
+            reliableTicket.SignTicket(ticket, pfx, "test");
+            Assert.NotNull(reliableTicket.VerifyTicket(ticket, cer));
+            ticket.Root.Element("ReliableData").Element("User").SetAttributeValue("Level", "9");
+            Assert.Null(reliableTicket.VerifyTicket(ticket, cer));
+            ticket.Root.Element("ReliableData").Element("User").SetAttributeValue("Level", "1");
+            ((XCData)ticket.Root.Element("ReliableData").Element("User").FirstNode).Value = "Bob";
+            Assert.Null(reliableTicket.VerifyTicket(ticket, cer));
         }
 
         [Fact]
@@ -78,6 +88,13 @@ namespace Raltanex.DeepSound.Tests
             Assert.Equal("AB01F0", ArrayTools.ByteArrayToHexaString(data));
             Assert.Equal(data, ArrayTools.HexaStringToByteArray("AB-01-F0", '-'));
             Assert.Equal(data, ArrayTools.StringValuesToByteArray("AB01F0"));
+        }
+
+        [Fact]
+        public void NthIndexOfListsEveryMatch()
+        {
+            Assert.Equal(new[] { 0, 3 }, ArrayTools.NthIndexOf("abcabc", "abc"));
+            Assert.Empty(ArrayTools.NthIndexOf("abcabc", ""));
         }
 
         [Fact]

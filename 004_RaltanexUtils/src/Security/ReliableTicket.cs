@@ -49,10 +49,14 @@ namespace Raltanex.Utils.Security
             signatureElement = signatureElements.First();
             StringBuilder sb = new StringBuilder();
 
-            reliableDataElement.DescendantNodesAndSelf().Where(node => node.NodeType == XmlNodeType.Text && !String.IsNullOrEmpty(((XText)node).Value)).ToList().ForEach(node =>
+            reliableDataElement.DescendantNodesAndSelf().Where(node => (node.NodeType == XmlNodeType.Text || node.NodeType == XmlNodeType.CDATA) && !String.IsNullOrEmpty(((XText)node).Value)).ToList().ForEach(node =>
             {
                 sb.AppendFormat("<{0}>{1}</{2}>", ((XText)node).Parent.Name, ((XText)node).Value.Trim(),
                     ((XText)node).Parent.Name);
+            });
+            reliableDataElement.DescendantsAndSelf().Attributes().ToList().ForEach(attribute =>
+            {
+                sb.AppendFormat("<{0} {1}=\"{2}\" />", attribute.Parent.Name, attribute.Name, attribute.Value);
             });
             return sb;
         }
