@@ -32,6 +32,11 @@ namespace Raltanex.DeepSound.Tests
             Assert.False(File.Exists(copy));
             string flacCopy = Path.Combine(folder, "copy.flac");
             Assert.Equal(samples, AudioFiles.ReadSamples(manager.ToTempWav(flacCopy)));
+
+            // flac.exe refuses to overwrite copy.flac: the failure is reported and the temp WAV kept.
+            File.Copy(tempWav, copy);
+            Assert.Throws<IOException>(() => manager.FromTempWav(copy));
+            Assert.True(File.Exists(copy));
             TempWavFactory.Instance.RemoveTempWavFile(flac);
             TempWavFactory.Instance.RemoveTempWavFile(flacCopy);
         }

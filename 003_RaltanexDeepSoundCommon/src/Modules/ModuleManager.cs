@@ -32,9 +32,9 @@ namespace Raltanex.DeepSound.Common.Modules
 
                         foreach (Type type in assembly.GetExportedTypes())
                         {
-                            // An abstract or constructor-less subclass throws in CreateInstance,
-                            // which ends processing of that DLL.
-                            if (typeof(DeepSoundModule).IsAssignableFrom(type))
+                            // Abstract subclasses are skipped. A constructor-less subclass throws in
+                            // CreateInstance, which ends processing of that DLL.
+                            if (typeof(DeepSoundModule).IsAssignableFrom(type) && !type.IsAbstract)
                             {
                                 DeepSoundModule module = (DeepSoundModule)Activator.CreateInstance(type);
                                 Modules.Add(module);

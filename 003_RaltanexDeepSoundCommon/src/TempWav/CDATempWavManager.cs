@@ -52,7 +52,16 @@ namespace Raltanex.DeepSound.Common.TempWav
 
                 using (CDAudioStream cDAudioStream = new CDAudioStream(cddDrive, trackIndex, progressHandler))
                 {
-                    cDAudioStream.SaveToFile(tempCDFileName);
+                    try
+                    {
+                        cDAudioStream.SaveToFile(tempCDFileName);
+                    }
+                    catch
+                    {
+                        // A partly saved track would be reopened later as a complete one.
+                        FileUtils.DeleteFileSafe(tempCDFileName);
+                        throw;
+                    }
                     return File.OpenRead(tempCDFileName);
                 }
             }

@@ -45,11 +45,16 @@ namespace Raltanex.DeepSound.Common.TempWav
             proc.StartInfo.UseShellExecute = false;
             proc.StartInfo.CreateNoWindow = true;            
             proc.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + "\\flac.exe";            
-            // Paths are quoted so that spaces survive. WaitForExit blocks until flac.exe ends, and
-            // its exit code is not read.
+            // Paths are quoted so that spaces survive. WaitForExit blocks until flac.exe ends; on a
+            // failure the partial temp WAV is deleted so that it is never reused as complete.
             proc.StartInfo.Arguments = String.Format("-d \"{0}\" -o \"{1}\"", sourceFileName, tempInfo.TempFileName);
             proc.Start();
             proc.WaitForExit();
+            if (proc.ExitCode != 0)
+            {
+                FileUtils.DeleteFileSafe(tempInfo.TempFileName);
+                throw new IOException(String.Format("flac.exe could not decode {0} (exit code {1}).", sourceFileName, proc.ExitCode));
+            }
 
             return tempInfo.TempFileName;
         }
@@ -70,6 +75,9 @@ namespace Raltanex.DeepSound.Common.TempWav
             proc.StartInfo.Arguments = String.Format("{0} \"{1}\"", ENCODE_QUALITY,tempWavFileName);
             proc.Start();
             proc.WaitForExit();
+            // A failed encode, e.g. when the .flac already exists, keeps the temp WAV.
+            if (proc.ExitCode != 0)
+                throw new IOException(String.Format("flac.exe could not encode {0} (exit code {1}).", tempWavFileName, proc.ExitCode));
 
             FileUtils.DeleteFileSafe(tempWavFileName);
         }

@@ -38,14 +38,23 @@ namespace Raltanex.DeepSound.Common.TempWav
             {
                 byte[] buffer = new byte[1024 * 100];
                 // FileMode.Create overwrites any file already at the temp path.
-                using (FileStream outStream = new FileStream(tempInfo.TempFileName, FileMode.Create))
+                try
                 {
-                    using (WaveWriter writer = new WaveWriter(outStream, reader.Format))
+                    using (FileStream outStream = new FileStream(tempInfo.TempFileName, FileMode.Create))
                     {
-                        int readed = 0;
-                        while ((readed = reader.Read(buffer, 0, buffer.Length)) != 0)
-                            writer.Write(buffer, 0, readed);
+                        using (WaveWriter writer = new WaveWriter(outStream, reader.Format))
+                        {
+                            int readed = 0;
+                            while ((readed = reader.Read(buffer, 0, buffer.Length)) != 0)
+                                writer.Write(buffer, 0, readed);
+                        }
                     }
+                }
+                catch
+                {
+                    // A partly written temp WAV would be reused later as a complete one.
+                    FileUtils.DeleteFileSafe(tempInfo.TempFileName);
+                    throw;
                 }
             }
             return tempInfo.TempFileName;
