@@ -302,11 +302,11 @@ namespace Raltanex.DeepSound.Modules.Converter.ViewModel
                                 int count = 0;
                                 int progressValue = 0;
                                 int NextProgress = 0;
-                                // Progress is stepped in 5% increments, one per divideStep reads.
+                                // Progress is stepped in 5% increments up to 100%, one per divideStep reads.
                                 // Example: 20,480,000 bytes with a 4096-byte buffer gives 5000
                                 // reads, so divideStep is 250. Math.Max keeps it at least 1 so the
                                 // modulo never divides by zero on files shorter than 20 buffers.
-                                int divideStep = Math.Max(1, (int)readerStream.Length / audioBuffer.Length / 20); // Implies 5% increment at every step.
+                                int divideStep = Math.Max(1, (int)(readerStream.Length / audioBuffer.Length / 20)); // Implies 5% increment at every step.
                                 while ((count = readerStream.Read(audioBuffer, 0, audioBuffer.Length)) > 0)
                                 {
                                     writterStream.Write(audioBuffer, 0, count);
@@ -315,7 +315,7 @@ namespace Raltanex.DeepSound.Modules.Converter.ViewModel
 
                                     if ((NextProgress % divideStep) == 0)
                                     {
-                                        progressValue += 5;
+                                        progressValue = Math.Min(progressValue + 5, 100);
                                         AFileData.ProgressText = $"{progressValue}%";
                                     }
 
