@@ -172,15 +172,12 @@ namespace Raltanex.Utils
 
         public static byte[] HexaStringToByteArray(string hexaString, char separator)
         {
-            List<byte> result = new List<byte>();
             return hexaString.Split(separator).Select(item => Convert.ToByte(item.Trim(), 16)).ToArray();
         }
 
         public static string ByteArrayValuesToString(byte[] byteData)
         {
-            string result = string.Empty;
-            result = Encoding.Unicode.GetString(byteData);
-            return result;
+            return Encoding.Unicode.GetString(byteData);
         }
 
         public static byte[] StringValuesToByteArray(string stringData)

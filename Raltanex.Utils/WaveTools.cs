@@ -11,10 +11,10 @@ namespace Raltanex.Utils
         /// </summary>
         /// <param name="buffer">The 16 bit unsigned Wave buffer</param>
         /// <returns>The samples in complex form</returns>
-        public static System.Numerics.Complex[] WaveBufferToComplex(byte[] buffer)
+        public static Complex[] WaveBufferToComplex(byte[] buffer)
         {
             Int16 sample = 0;
-            System.Numerics.Complex[] FFTData = new Complex[buffer.Length / 2];
+            Complex[] FFTData = new Complex[buffer.Length / 2];
             for (int index = 0; index < buffer.Length; index += 2)
             {
                 int bufferIndex = index / 2;
@@ -37,9 +37,9 @@ namespace Raltanex.Utils
             byte[] FFTWaveTemp = new byte[samples.Length * 2];
             for (int i = 0; i < samples.Length; i++)
             {
-                short invert = (short)samples[i].Real;
-                FFTWaveTemp[i * 2] = (byte)invert;
-                FFTWaveTemp[(i * 2) + 1] = (byte)(invert >> 8);
+                short sample = (short)samples[i].Real;
+                FFTWaveTemp[i * 2] = (byte)sample;
+                FFTWaveTemp[(i * 2) + 1] = (byte)(sample >> 8);
             }
 
             return FFTWaveTemp;
@@ -94,7 +94,7 @@ namespace Raltanex.Utils
         }
 
         /// <summary>
-        /// /Converts a sample array into an unsigned 16 bit Wave buffer
+        /// Converts a sample array into an unsigned 16 bit Wave buffer
         /// </summary>
         /// <param name="samples">The samples, these are real amplitude values 0-32767</param>
         /// <returns>The 16 bit wave buffer</returns>
@@ -103,10 +103,10 @@ namespace Raltanex.Utils
             byte[] convertedSamples = new byte[samples.Length * 2];
             for (int i = 0; i < samples.Length; i++)
             {
-                short invert = (short)samples[i];
+                short sample = samples[i];
 
-                convertedSamples[i * 2] = (byte)invert;
-                convertedSamples[(i * 2) + 1] = (byte)(invert >> 8);
+                convertedSamples[i * 2] = (byte)sample;
+                convertedSamples[(i * 2) + 1] = (byte)(sample >> 8);
             }
 
             return convertedSamples;
