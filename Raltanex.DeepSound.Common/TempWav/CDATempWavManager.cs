@@ -15,7 +15,7 @@ namespace Raltanex.DeepSound.Common.TempWav
         public bool CanWrite => false;
         public bool ShowProgress => true;
 
-        CDDrive cddDrive = new CDDrive();
+        CDDrive cdDrive = new CDDrive();
 
         public string ToTempWav(string sourceFileName)
         {
@@ -32,12 +32,12 @@ namespace Raltanex.DeepSound.Common.TempWav
 
             try
             {
-                cddDrive.Open(drivePath[0]);
-                cddDrive.Refresh();
+                cdDrive.Open(drivePath[0]);
+                cdDrive.Refresh();
 
                 // Adding the track size to the key gives a different temp name when another disc
                 // has a track at the same path.
-                sourceFileName = $"{sourceFileName}-{cddDrive.TrackSize(trackIndex)}";
+                sourceFileName = $"{sourceFileName}-{cdDrive.TrackSize(trackIndex)}";
 
                 tempCDFileName = Helpers.DSHelpers.GetTempFileHash(sourceFileName);
                 // Stored under the size-suffixed key, which is why removal below matches by
@@ -50,11 +50,11 @@ namespace Raltanex.DeepSound.Common.TempWav
                     return File.OpenRead(tempCDFileName);
                 }
 
-                using (CDAudioStream cDAudioStream = new CDAudioStream(cddDrive, trackIndex, progressHandler))
+                using (CDAudioStream cdAudioStream = new CDAudioStream(cdDrive, trackIndex, progressHandler))
                 {
                     try
                     {
-                        cDAudioStream.SaveToFile(tempCDFileName);
+                        cdAudioStream.SaveToFile(tempCDFileName);
                     }
                     catch
                     {
@@ -69,7 +69,7 @@ namespace Raltanex.DeepSound.Common.TempWav
             {
                 // Runs on every path, including the early return and read failures, so the drive
                 // is always closed.
-                cddDrive.Close();
+                cdDrive.Close();
             }
         }
 

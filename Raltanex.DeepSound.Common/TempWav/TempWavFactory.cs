@@ -55,7 +55,7 @@ namespace Raltanex.DeepSound.Common.TempWav
 
         public List<Tuple<string, string>> SupportedInputFormats
         {
-            get { return (from man in managers select man.Value.SupportedFormat).ToList(); ; }
+            get { return (from man in managers select man.Value.SupportedFormat).ToList(); }
         }
 
         public bool IsInputFileSupported(string fileName)

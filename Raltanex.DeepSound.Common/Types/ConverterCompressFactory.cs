@@ -63,9 +63,9 @@ namespace Raltanex.DeepSound.Common.Types
         /// fall through to null. MP3 always gets the fixed value 160, and APE gets the reader
         /// length cast to int.
         /// </summary>
-        public Stream GetCompressorWriter(string outputAudioFile , Raltanex.MediaLib.Wave.WaveStream reader)
+        public Stream GetCompressorWriter(string outputAudioFile , WaveStream reader)
         {
-            AudioType audioType = Types.AudioType.FromFile(outputAudioFile);            
+            AudioType audioType = AudioType.FromFile(outputAudioFile);            
 
             if (audioType == AudioType.WAV)
                 return new WaveWriter(outputAudioFile, reader.Format);
@@ -77,7 +77,7 @@ namespace Raltanex.DeepSound.Common.Types
                     { }
             else
                         if (audioType == AudioType.MP3)
-                return new Mp3Writer(outputAudioFile, reader.Format, (uint)160);                           
+                return new Mp3Writer(outputAudioFile, reader.Format, 160);                           
             else
                             if (audioType == AudioType.APE)
                 return new APEWriter(reader.Format,outputAudioFile, (int)reader.Length);
