@@ -49,11 +49,11 @@ namespace Raltanex.DeepSound.Modules.Converter.ViewModel
         /// </summary>
         public int SelectedOutputFormatIndex
         {
-            get => Raltanex.DeepSound.Modules.Converter.Properties.Settings.Default.OutputFormatSelectedIndex;
+            get => Settings.Default.OutputFormatSelectedIndex;
             set
             {
-                Raltanex.DeepSound.Modules.Converter.Properties.Settings.Default.OutputFormatSelectedIndex = value;
-                Raltanex.DeepSound.Modules.Converter.Properties.Settings.Default.Save();
+                Settings.Default.OutputFormatSelectedIndex = value;
+                Settings.Default.Save();
                 RaisePropertyChanged(nameof(SelectedOutputFormatIndex));
             }
         }
@@ -150,18 +150,18 @@ namespace Raltanex.DeepSound.Modules.Converter.ViewModel
             ConvertButtonToltip = Resources.T017;
             compressFactory = new ConverterCompressFactory();
             openFileDialog.Multiselect = true;
-            string i = "";
-            string j = "";
+            string semicolonPatterns = "";
+            string commaPatterns = "";
             // Builds comma- and semicolon-separated pattern lists from the supported extensions,
             // which carry the leading dot. The trailing separator is trimmed, e.g. ".wav" and
             // ".mp3" give "*.wav,*.mp3" and "*.wav;*.mp3".
             foreach (var audioType in compressFactory.SupportedDecompressFormats)
             {
-                j += $"*{audioType.Extension},";
-                i += $"*{audioType.Extension};";
+                commaPatterns += $"*{audioType.Extension},";
+                semicolonPatterns += $"*{audioType.Extension};";
             }
             openFileDialog.Filter = String.Format(Resources.T001,
-                                        j.Remove(j.Length - 1, 1), i.Remove(i.Length - 1, 1));
+                                        commaPatterns.Remove(commaPatterns.Length - 1, 1), semicolonPatterns.Remove(semicolonPatterns.Length - 1, 1));
             AudioFiles = new ObservableCollection<AudioFileDetail>();
         }
 
@@ -170,7 +170,7 @@ namespace Raltanex.DeepSound.Modules.Converter.ViewModel
         /// dot included, with the stored extensions.
         /// </summary>
         public bool IsAcceptedFile(string file) =>
-            compressFactory.SupportedDecompressFormats.Where(autioType => autioType.Extension == Path.GetExtension(file).ToLower()).Count() > 0;
+            compressFactory.SupportedDecompressFormats.Where(audioType => audioType.Extension == Path.GetExtension(file).ToLower()).Count() > 0;
 
         public void AddFiles()
         {
@@ -198,7 +198,7 @@ namespace Raltanex.DeepSound.Modules.Converter.ViewModel
                     Extension = extension,
                     SizeMB = fileInfo.Length / 1024f / 1024f < 0.1f ?
                                 " < 0.1 MB" : $"{fileInfo.Length / 1024f / 1024f:F1} MB",
-                    ProgressText = $"0%",
+                    ProgressText = "0%",
                     AType = AudioType.FromFile(fileInfo.FullName)
                 });
             }
@@ -278,22 +278,22 @@ namespace Raltanex.DeepSound.Modules.Converter.ViewModel
                             item.ProgressText = "0%";
                         }
 
-                        foreach (var AFileData in AudioFiles)
+                        foreach (var audioFile in AudioFiles)
                         {
-                            var inputFilePath = AFileData.FullPath;
+                            var inputFilePath = audioFile.FullPath;
                             // Output goes to ModuleManager.OutputFolder under the input name with
                             // the chosen extension, e.g. "song.mp3" becomes "song.wav", then
                             // passes through FileUtils.GetUniqueFileName.
-                            outputFilePath = Path.Combine(ModuleManager.OutputFolder, AFileData.FileName);
+                            outputFilePath = Path.Combine(ModuleManager.OutputFolder, audioFile.FileName);
                             outputFilePath = Path.ChangeExtension(outputFilePath,
                                                 SupportedOutputFormats[SelectedOutputFormatIndex].Extension);
                             outputFilePath = FileUtils.GetUniqueFileName(outputFilePath);
 
-                            if (AFileData.AType == AudioType.CDA)
-                                AFileData.ProgressText = Resources.T022;
+                            if (audioFile.AType == AudioType.CDA)
+                                audioFile.ProgressText = Resources.T022;
 
                             using (var readerStream = compressFactory.GetDecompressorReader(inputFilePath))
-                            using (var writterStream = compressFactory.GetCompressorWriter(outputFilePath, readerStream))
+                            using (var writerStream = compressFactory.GetCompressorWriter(outputFilePath, readerStream))
                             {
                                 // The buffer holds 1024 whole blocks, so each read covers complete
                                 // blocks. For example, BlockAlign 4 gives 4096 bytes.
@@ -301,7 +301,7 @@ namespace Raltanex.DeepSound.Modules.Converter.ViewModel
 
                                 int count = 0;
                                 int progressValue = 0;
-                                int NextProgress = 0;
+                                int readCount = 0;
                                 // Progress is stepped in 5% increments up to 100%, one per divideStep reads.
                                 // Example: 20,480,000 bytes with a 4096-byte buffer gives 5000
                                 // reads, so divideStep is 250. Math.Max keeps it at least 1 so the
@@ -309,14 +309,14 @@ namespace Raltanex.DeepSound.Modules.Converter.ViewModel
                                 int divideStep = Math.Max(1, (int)(readerStream.Length / audioBuffer.Length / 20)); // Implies 5% increment at every step.
                                 while ((count = readerStream.Read(audioBuffer, 0, audioBuffer.Length)) > 0)
                                 {
-                                    writterStream.Write(audioBuffer, 0, count);
+                                    writerStream.Write(audioBuffer, 0, count);
 
-                                    NextProgress++;
+                                    readCount++;
 
-                                    if ((NextProgress % divideStep) == 0)
+                                    if ((readCount % divideStep) == 0)
                                     {
                                         progressValue = Math.Min(progressValue + 5, 100);
-                                        AFileData.ProgressText = $"{progressValue}%";
+                                        audioFile.ProgressText = $"{progressValue}%";
                                     }
 
                                     // Cancellation is polled after each write. Clearing
@@ -324,7 +324,7 @@ namespace Raltanex.DeepSound.Modules.Converter.ViewModel
                                     // NoticeException is shown as a warning rather than an error.
                                     if (IsConverting == false)
                                     {
-                                        AFileData.ProgressText = Resources.T012;
+                                        audioFile.ProgressText = Resources.T012;
                                         throw new NoticeException(Resources.T007);
                                     }
                                 }
