@@ -161,7 +161,7 @@ namespace Raltanex.DeepSound.Modules.FragileStg.ViewModel
             }
             catch 
             {
-                increment = (int)(0);
+                increment = 0;
             }
         }
 

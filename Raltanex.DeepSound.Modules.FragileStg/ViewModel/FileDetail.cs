@@ -14,25 +14,25 @@ namespace Raltanex.DeepSound.Modules.FragileStg.ViewModel
             Dir = fi.DirectoryName;
             // Audio CD tracks get no size, their reported length does not reflect the audio.
             if (fi.Extension.ToLower() == ".cda")
-                SizeMB = $"-";
+                SizeMB = "-";
             else
             {
                 // Bytes are divided by 1024 twice; for example 52428 bytes is about 0.05 MB and
                 // shows as "< 0.1 MB", while 1572864 bytes shows "1.5 MB".
                 if (fi.Length / 1024f / 1024f < 0.1f)
-                    SizeMB = $" < 0.1 MB";
+                    SizeMB = " < 0.1 MB";
                 else
                     SizeMB = $"{(fi.Length / 1024f / 1024f):F1} MB";
             }
             AType = Common.Types.AudioType.FromFile(fullPath);
         }
 
-        public string H22Version
+        public string CarrierVersion
         {
             get { 
                 // Any tag other than the two known ones, including null before detection, displays
                 // "-".
-                switch(h22Version)
+                switch(carrierVersion)
                 { 
                     case "DSCF":
                         return "v1 (2015)";
@@ -44,15 +44,15 @@ namespace Raltanex.DeepSound.Modules.FragileStg.ViewModel
             }
             set
             {
-                h22Version = value;
-                RaisePropertyChanged(nameof(H22Version));
+                carrierVersion = value;
+                RaisePropertyChanged(nameof(CarrierVersion));
             }
         }
-        private string h22Version = null;
+        private string carrierVersion = null;
         /// <summary>
-        /// Compares the raw tag, not the display text returned by H22Version.
+        /// Compares the raw tag, not the display text returned by CarrierVersion.
         /// </summary>
-        public bool IsDSC2CarrierFile => h22Version == "DSC2";  
+        public bool IsDSC2CarrierFile => carrierVersion == "DSC2";  
 
         public string FullPath { get; set; }
         public string FileName { get; set; }

@@ -69,7 +69,7 @@ namespace Raltanex.DeepSound.Modules.FragileStg.ViewModel
                     {
                         tempWav = manager.ToTempWav(file);
                     }
-                    carrier.H22Version = Coder.ReadTag(tempWav);
+                    carrier.CarrierVersion = Coder.ReadTag(tempWav);
                     tempWavFiles[carrier] = tempWav;
                     CarrierFiles.Add(carrier);
                 }
