@@ -43,7 +43,7 @@ namespace Raltanex.DeepSound.DeepSoundShell.View
         {
             // Subscribed before InitializeComponent so the handler is attached before the native
             // window can be created.
-            SourceInitialized += Window1_SourceInitialized;
+            SourceInitialized += Window_SourceInitialized;
 
             InitializeComponent();
 
@@ -257,7 +257,7 @@ namespace Raltanex.DeepSound.DeepSoundShell.View
 
         #region Resize
 
-        private void Window1_SourceInitialized(object sender, EventArgs e)
+        private void Window_SourceInitialized(object sender, EventArgs e)
         {
             hwndSource = PresentationSource.FromVisual((Visual)sender) as HwndSource;
         }
