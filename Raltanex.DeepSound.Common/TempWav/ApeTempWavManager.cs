@@ -39,24 +39,7 @@ namespace Raltanex.DeepSound.Common.TempWav
                 // The buffer holds whole sample frames. With BlockAlign 4 it is 4096 bytes, so a
                 // read never ends partway through a frame.
                 byte[] buffer = new byte[reader.Format.BlockAlign * 1024];
-                try
-                {
-                    using (FileStream outStream = new FileStream(tempInfo.TempFileName, FileMode.Create))
-                    {
-                        using (WaveWriter writer = new WaveWriter(outStream, reader.Format))
-                        {
-                            int readed = 0;
-                            while ((readed = reader.Read(buffer, 0, buffer.Length)) > 0)
-                                writer.Write(buffer, 0, readed);
-                        }
-                    }
-                }
-                catch
-                {
-                    // A partly written temp WAV would be reused later as a complete one.
-                    FileUtils.DeleteFileSafe(tempInfo.TempFileName);
-                    throw;
-                }
+                WriteTempWav(reader, tempInfo.TempFileName, buffer);
             }
             return tempInfo.TempFileName;
         }

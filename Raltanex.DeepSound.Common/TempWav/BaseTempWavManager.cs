@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using Raltanex.Utils;
+using Raltanex.MediaLib.Wave;
 
 namespace Raltanex.DeepSound.Common.TempWav
 {
@@ -26,6 +27,32 @@ namespace Raltanex.DeepSound.Common.TempWav
                 TempFileName = tempWavFileName,
                 FileExists = File.Exists(tempWavFileName),
             };
+        }
+
+        /// <summary>
+        /// Writes all that the reader gives into a WAV at tempFileName; FileMode.Create overwrites
+        /// any file already there. On a failure the partly written WAV is deleted, since it would
+        /// be reused later as a complete one.
+        /// </summary>
+        protected static void WriteTempWav(WaveStream reader, string tempFileName, byte[] buffer)
+        {
+            try
+            {
+                using (FileStream outStream = new FileStream(tempFileName, FileMode.Create))
+                {
+                    using (WaveWriter writer = new WaveWriter(outStream, reader.Format))
+                    {
+                        int readed = 0;
+                        while ((readed = reader.Read(buffer, 0, buffer.Length)) > 0)
+                            writer.Write(buffer, 0, readed);
+                    }
+                }
+            }
+            catch
+            {
+                FileUtils.DeleteFileSafe(tempFileName);
+                throw;
+            }
         }
 
         public virtual void RemoveTempWav(string fullPath)

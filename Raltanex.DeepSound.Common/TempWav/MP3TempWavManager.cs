@@ -2,7 +2,6 @@ using Raltanex.MediaLib.MP3;
 using Raltanex.MediaLib.Wave;
 using System;
 using System.IO;
-using Raltanex.Utils;
 using Ripper;
 
 namespace Raltanex.DeepSound.Common.TempWav
@@ -39,24 +38,7 @@ namespace Raltanex.DeepSound.Common.TempWav
                 // A fixed 102400-byte buffer that is not tied to BlockAlign. The writer receives
                 // whatever count each Read returns.
                 byte[] buffer = new byte[1024 * 100];
-                try
-                {
-                    using (FileStream outStream = new FileStream(tempInfo.TempFileName, FileMode.Create))
-                    {
-                        using (WaveWriter writer = new WaveWriter(outStream, reader.Format))
-                        {
-                            int readed = 0;
-                            while ((readed = reader.Read(buffer, 0, buffer.Length)) != 0)
-                                writer.Write(buffer, 0, readed);
-                        }
-                    }
-                }
-                catch
-                {
-                    // A partly written temp WAV would be reused later as a complete one.
-                    FileUtils.DeleteFileSafe(tempInfo.TempFileName);
-                    throw;
-                }
+                WriteTempWav(reader, tempInfo.TempFileName, buffer);
             }
             return tempInfo.TempFileName;
         }

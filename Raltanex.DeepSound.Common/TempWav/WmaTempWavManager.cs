@@ -37,25 +37,7 @@ namespace Raltanex.DeepSound.Common.TempWav
             using (WMAFileReader reader = new WMAFileReader(sourceFileName))
             {
                 byte[] buffer = new byte[1024 * 100];
-                // FileMode.Create overwrites any file already at the temp path.
-                try
-                {
-                    using (FileStream outStream = new FileStream(tempInfo.TempFileName, FileMode.Create))
-                    {
-                        using (WaveWriter writer = new WaveWriter(outStream, reader.Format))
-                        {
-                            int readed = 0;
-                            while ((readed = reader.Read(buffer, 0, buffer.Length)) != 0)
-                                writer.Write(buffer, 0, readed);
-                        }
-                    }
-                }
-                catch
-                {
-                    // A partly written temp WAV would be reused later as a complete one.
-                    FileUtils.DeleteFileSafe(tempInfo.TempFileName);
-                    throw;
-                }
+                WriteTempWav(reader, tempInfo.TempFileName, buffer);
             }
             return tempInfo.TempFileName;
         }
